@@ -8,7 +8,7 @@ namespace NaClVsx.Tests {
 	using DHResult = nacl_debug_conn.DebugHost.DHResult;
 
 	/// <summary>
-	/// A managed reader or VM that records each call as its name and arguments, and answers from Answers.
+	/// Records each call to a managed reader or VM, and answers from Answers.
 	/// </summary>
 	public class Recorder : DispatchProxy {
 		public readonly List<object[]> Calls = new();
@@ -131,7 +131,6 @@ namespace NaClVsx.Tests {
 				vm.ErrorString((sbyte*)name);
 			}
 
-			// Distinct answers also show that each query reached its own method.
 			Assert.Equal(answers, new object[] { vm.BitWidth(), vm.IsLSB(), vm.ReadRegister(5), vm.ReadMemory(0x400, 4), vm.ReadFrameBase() });
 			Assert.Equal(new object[] { "ErrorString", "a.c" }, managed.Calls[0]);
 			Assert.Equal(new object[] { "ReadRegister", 5 }, managed.Calls[3]);
@@ -157,11 +156,13 @@ namespace NaClVsx.Tests {
 				GdbProxy.OnAsyncStringResult((DHResult)2, Register(), (sbyte*)bytes);
 				GdbProxy.OnAsyncDataResult((DHResult)3, Register(), bytes, 2);
 			}
+			GdbProxy.OnAsyncDataResult((DHResult)4, Register(), null, 0);
 
 			Assert.Equal(new[] {
 				new object[] { (GdbProxy.ResultCode)1, null, null },
 				new object[] { (GdbProxy.ResultCode)2, "OK", null },
 				new object[] { (GdbProxy.ResultCode)3, null, text[..2] },
+				new object[] { (GdbProxy.ResultCode)4, null, text[..0] },
 			}, replies_);
 		}
 

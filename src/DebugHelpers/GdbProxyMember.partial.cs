@@ -35,7 +35,9 @@ namespace NaClVsx.DebugHelpers {
 			callback = ClosureMap.GetClosure(obj);
 			// The reply bytes are copied into a managed array before the callback runs.
 			buffer = new byte[(int)len];
-			Marshal.Copy(new IntPtr(data), buffer, 0, (int)len);
+			if (len != 0u) {
+				Marshal.Copy(new IntPtr(data), buffer, 0, (int)len);
+			}
 			callback((ResultCode)res, null, buffer);
 		}
 	}
