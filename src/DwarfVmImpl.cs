@@ -7,14 +7,14 @@ namespace NaClVsx {
 	/// managed <see cref="IDwarfVM"/>.
 	/// </summary>
 	unsafe class DwarfVmImpl {
-		private IDwarfVM reader_;
+		private IDwarfVM vm_;
 
-		public DwarfVmImpl(IDwarfVM reader) {
-			reader_ = reader;
+		public DwarfVmImpl(IDwarfVM vm) {
+			vm_ = vm;
 		}
 
 		public uint BitWidth() {
-			return reader_.BitWidth();
+			return vm_.BitWidth();
 		}
 
 		/// <summary>
@@ -22,24 +22,24 @@ namespace NaClVsx {
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool IsLSB() {
-			return reader_.IsLSB();
+			return vm_.IsLSB();
 		}
 
 		public void ErrorString(sbyte* str) {
 			// The message arrives as a null-terminated ANSI string.
-			reader_.ErrorString(Marshal.PtrToStringAnsi(new IntPtr((void*)str)));
+			vm_.ErrorString(Marshal.PtrToStringAnsi(new IntPtr((void*)str)));
 		}
 
 		public ulong ReadRegister(int reg_number) {
-			return reader_.ReadRegister(reg_number);
+			return vm_.ReadRegister(reg_number);
 		}
 
 		public ulong ReadMemory(ulong address, int count) {
-			return reader_.ReadMemory(address, count);
+			return vm_.ReadMemory(address, count);
 		}
 
 		public ulong ReadFrameBase() {
-			return reader_.ReadFrameBase();
+			return vm_.ReadFrameBase();
 		}
 	}
 }
