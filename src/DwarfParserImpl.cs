@@ -37,11 +37,11 @@ namespace NaClVsx {
 		public void ProcessAttributeUnsigned(void* ctx, ulong offset, ulong parent, dwarf2reader.DwarfAttribute attr, dwarf2reader.DwarfForm form, ulong data) {
 			// Boxing keeps data as a ulong, so the reader can tell unsigned values from signed
 			// ones by their runtime type.
-			reader_.ProcessAttribute(offset, parent, (DwarfAttribute)attr, (DwarfForm)form, (object)data);
+			reader_.ProcessAttribute(offset, parent, (DwarfAttribute)attr, (DwarfForm)form, data);
 		}
 
 		public void ProcessAttributeSigned(void* ctx, ulong offset, ulong parent, dwarf2reader.DwarfAttribute attr, dwarf2reader.DwarfForm form, long data) {
-			reader_.ProcessAttribute(offset, parent, (DwarfAttribute)attr, (DwarfForm)form, (object)data);
+			reader_.ProcessAttribute(offset, parent, (DwarfAttribute)attr, (DwarfForm)form, data);
 		}
 
 		public void ProcessAttributeReference(void* ctx, ulong offset, ulong parent, dwarf2reader.DwarfAttribute attr, dwarf2reader.DwarfForm form, ulong data) {
@@ -54,22 +54,22 @@ namespace NaClVsx {
 			// Copies len bytes into a managed array, so the reader never holds a pointer into
 			// native memory.
 			byte[] buffer = new byte[(int)len];
-			Marshal.Copy(new IntPtr((void*)data), buffer, 0, (int)len);
+			Marshal.Copy(new IntPtr(data), buffer, 0, (int)len);
 			reader_.ProcessAttribute(offset, parent, (DwarfAttribute)attr, (DwarfForm)form, buffer);
 		}
 
 		public void ProcessAttributeString(void* ctx, ulong offset, ulong parent, dwarf2reader.DwarfAttribute attr, dwarf2reader.DwarfForm form, sbyte* data) {
 			// The native text is read as a null-terminated ANSI string.
-			string value = Marshal.PtrToStringAnsi(new IntPtr((void*)data));
+			string value = Marshal.PtrToStringAnsi(new IntPtr(data));
 			reader_.ProcessAttribute(offset, parent, (DwarfAttribute)attr, (DwarfForm)form, value);
 		}
 
 		public void DefineDir(void* ctx, sbyte* name, uint dir_num) {
-			reader_.DefineDir(Marshal.PtrToStringAnsi(new IntPtr((void*)name)), dir_num);
+			reader_.DefineDir(Marshal.PtrToStringAnsi(new IntPtr(name)), dir_num);
 		}
 
 		public void DefineFile(void* ctx, sbyte* name, int file_num, uint dir_num, ulong mod_time, ulong length) {
-			reader_.DefineFile(Marshal.PtrToStringAnsi(new IntPtr((void*)name)), file_num, dir_num, mod_time, length);
+			reader_.DefineFile(Marshal.PtrToStringAnsi(new IntPtr(name)), file_num, dir_num, mod_time, length);
 		}
 
 		public void AddLine(void* ctx, ulong address, ulong length, uint file_num, uint line_num, uint column_num) {
@@ -90,7 +90,7 @@ namespace NaClVsx {
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool BeginCfiEntry(uint offset, ulong address, ulong length, byte version, sbyte* augmentation, uint return_address) {
-			return reader_.BeginCfiEntry(offset, address, length, version, Marshal.PtrToStringAnsi(new IntPtr((void*)augmentation)), return_address);
+			return reader_.BeginCfiEntry(offset, address, length, version, Marshal.PtrToStringAnsi(new IntPtr(augmentation)), return_address);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]

@@ -27,7 +27,7 @@ namespace NaClVsx {
 
 		public void ErrorString(sbyte* str) {
 			// The message arrives as a null-terminated ANSI string.
-			vm_.ErrorString(Marshal.PtrToStringAnsi(new IntPtr((void*)str)));
+			vm_.ErrorString(Marshal.PtrToStringAnsi(new IntPtr(str)));
 		}
 
 		public ulong ReadRegister(int reg_number) {
