@@ -7,9 +7,8 @@ namespace NaClVsx.DebugHelpers {
 		/// Completion of a request that carries only a result code.
 		/// </summary>
 		internal static unsafe void OnAsyncResult(nacl_debug_conn.DebugHost.DHResult res, void* obj) {
-			AsyncResponse callback = null;
 			// The obj pointer is the key that finds the managed callback in ClosureMap.
-			callback = ClosureMap.GetClosure(obj);
+			AsyncResponse callback = ClosureMap.GetClosure(obj);
 			// A missing entry drops the result without a call.
 			if (callback != null) {
 				callback((ResultCode)res, null, null);
@@ -20,8 +19,7 @@ namespace NaClVsx.DebugHelpers {
 		/// Completion of a request that carries a text reply.
 		/// </summary>
 		internal static unsafe void OnAsyncStringResult(nacl_debug_conn.DebugHost.DHResult res, void* obj, sbyte* str) {
-			AsyncResponse callback = null;
-			callback = ClosureMap.GetClosure(obj);
+			AsyncResponse callback = ClosureMap.GetClosure(obj);
 			// The string constructor reads a null-terminated string in the default code page.
 			callback((ResultCode)res, new string(str), null);
 		}
@@ -30,11 +28,9 @@ namespace NaClVsx.DebugHelpers {
 		/// Completion of a request that carries a block of data.
 		/// </summary>
 		internal static unsafe void OnAsyncDataResult(nacl_debug_conn.DebugHost.DHResult res, void* obj, void* data, uint len) {
-			byte[] buffer = null;
-			AsyncResponse callback = null;
-			callback = ClosureMap.GetClosure(obj);
+			AsyncResponse callback = ClosureMap.GetClosure(obj);
 			// The reply bytes are copied into a managed array before the callback runs.
-			buffer = new byte[(int)len];
+			byte[] buffer = new byte[(int)len];
 			if (len != 0u) {
 				Marshal.Copy(new IntPtr(data), buffer, 0, (int)len);
 			}
